@@ -1,0 +1,56 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class BulletTankPlayerController : MonoBehaviour {
+
+
+    public void Move(Vector3 directionOffset) {
+        if (Singleton<TankManager>.Instance.moveBullet) {
+            StartCoroutine(MoveProcess(directionOffset));
+        } else {
+            DestroyImmediate(gameObject);
+        }
+    }
+
+    IEnumerator MoveProcess(Vector3 directionOffset) {
+        transform.position += directionOffset;
+
+        if (Singleton<TankManager>.Instance.CheckBulletInsideGrid(transform.position)) {
+
+            if (Singleton<TankManager>.Instance.isFightWithBoss) {
+                if (Singleton<TankManager>.Instance.BulletPlayerCollisionWithEnemyBoss(transform.position)) {
+                    DestroyImmediate(gameObject);
+                } else if (Singleton<TankManager>.Instance.BulletCollisionWithOtherBullet(transform)) {
+
+                    DestroyImmediate(gameObject);
+                } else {
+                    Singleton<TankManager>.Instance.UpdateGridBullet(transform);
+
+                    yield return new WaitForSeconds(SaveManager.bulletPlayerRateMoveTimer);
+
+                    Move(directionOffset);
+                }
+
+            } else {
+                if (Singleton<TankManager>.Instance.BulletPlayerCollisionWithEnemy(transform.position)) {
+                    DestroyImmediate(gameObject);
+                }
+                else if (Singleton<TankManager>.Instance.BulletCollisionWithOtherBullet(transform)) {
+
+                    DestroyImmediate(gameObject);
+                } else {
+                    Singleton<TankManager>.Instance.UpdateGridBullet(transform);
+
+                    yield return new WaitForSeconds(SaveManager.bulletPlayerRateMoveTimer);
+
+                    Move(directionOffset);
+                }
+
+            }
+
+        } else {
+            DestroyImmediate(gameObject);
+        }
+    }
+}
