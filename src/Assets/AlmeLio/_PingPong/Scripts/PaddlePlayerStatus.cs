@@ -1,0 +1,4 @@
+public enum PaddlePlayerStatus
+{
+    Idle, MoveRight, MoveLeft, EndMove
+}

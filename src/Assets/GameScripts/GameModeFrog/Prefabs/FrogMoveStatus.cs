@@ -1,0 +1,4 @@
+public enum FrogMoveStatus
+{
+    Idle, MoveRight, MoveLeft, MoveUp, MoveDown
+}

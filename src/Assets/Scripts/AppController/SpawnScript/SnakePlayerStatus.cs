@@ -1,0 +1,4 @@
+public enum SnakePlayerStatus
+{
+    Idle, MoveRight, MoveLeft, MoveUp, MoveDown, EndMove
+}

@@ -1,0 +1,4 @@
+public enum BallDirection
+{
+    Idle, TopRight, TopLeft, BottomRight, BottomLeft
+}

@@ -1,0 +1,4 @@
+public enum RacketPlayerStatus
+{
+    Idle, MoveRight, MoveLeft, EndMove
+}

@@ -1,0 +1,4 @@
+public enum MenuStatus
+{
+    None, ShowingLogo, SelectingGame
+}

@@ -1,0 +1,4 @@
+public enum RacerStatus
+{
+    Idle, MoveLeft, MoveRight
+}

@@ -1,0 +1,4 @@
+public enum PongDirection
+{
+    Idle, TopRight, TopLeft, BottomRight, BottomLeft
+}

@@ -1,0 +1,4 @@
+public enum ShootingPlayerFireStatus
+{
+    Idle, StartFire, EndFire
+}

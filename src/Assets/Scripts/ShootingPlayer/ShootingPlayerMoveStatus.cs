@@ -1,0 +1,4 @@
+public enum ShootingPlayerMoveStatus
+{
+    Idle, MoveRight, MoveLeft, EndMoveHorizontal
+}

@@ -1,0 +1,4 @@
+public enum TetrisMinoStatus
+{
+    Idle, MoveRight, MoveLeft, EndMoveHorizontal, MoveDown, EndMoveDown, Rotate
+}

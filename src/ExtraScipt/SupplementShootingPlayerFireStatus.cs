@@ -1,0 +1,4 @@
+public enum SupplementShootingPlayerFireStatus
+{
+    Idle, StartFire, EndFire
+}

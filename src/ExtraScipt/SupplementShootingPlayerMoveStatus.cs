@@ -1,0 +1,4 @@
+public enum SupplementShootingPlayerMoveStatus
+{
+    Idle, MoveRight, MoveLeft, EndMoveHorizontal
+}

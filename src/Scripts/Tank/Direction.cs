@@ -1,0 +1,4 @@
+public enum Direction
+{
+    Up, Down, Left, Right
+}

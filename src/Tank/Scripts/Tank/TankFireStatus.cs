@@ -1,0 +1,4 @@
+public enum TankFireStatus
+{
+    Idle, StartFire, EndFire
+}

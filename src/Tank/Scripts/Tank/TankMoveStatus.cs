@@ -1,0 +1,4 @@
+public enum TankMoveStatus
+{
+    Idle, MoveRight, MoveLeft, MoveUp, MoveDown, EndMove
+}

@@ -1,0 +1,4 @@
+public enum TankType
+{
+    Player, Enemy1, Enemy2, Enemy3, Enemy4
+}
