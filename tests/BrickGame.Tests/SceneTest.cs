@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test gets a fresh scene and save folder; frames run with a fixed step as the player would.
+public abstract class SceneTest : IDisposable
+{
+    protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "brickgame-tests-" + Guid.NewGuid());
+
+    protected SceneTest()
+    {
+        Environment.SetEnvironmentVariable("BRICKGAME_DATA", dataPath);
+        Environment.SetEnvironmentVariable("BRICKGAME_VERSION_URL", "http://127.0.0.1:9/version.json");
+        PlayerLoop.Reset();
+        UnityEngine.Random.InitState(7);
+        foreach (FieldInfo field in typeof(SaveManager).GetFields(BindingFlags.Static | BindingFlags.Public))
+        {
+            if (field.FieldType == typeof(int)) field.SetValue(null, 0);
+        }
+        SaveManager.level = 1;
+        SaveManager.speed = 1;
+        SaveManager.audioEnabled = 1;
+        SaveManager.gift = string.Empty;
+        SaveManager.ChangeGamesSetting();
+    }
+
+    public void Dispose() { Directory.Delete(dataPath, true); }
+
+    protected static GUIManager Gui { get { return Singleton<GUIManager>.Instance; } }
+    protected static GameManager Game { get { return Singleton<GameManager>.Instance; } }
+
+    protected void Boot()
+    {
+        MainScene.Build();
+        PlayerLoop.Load();
+        Frames(1);
+    }
+
+    protected static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++) PlayerLoop.Frame(1f / 60f);
+    }
+
+    protected static void Seconds(float seconds) { Frames((int)(seconds * 60)); }
+
+    protected static void Press(KeyCode key)
+    {
+        PlayerLoop.Press(key);
+        Frames(2);
+    }
+
+    // From the logo into the game menu, then Right until the game with that menu index shows.
+    protected void Choose(int index)
+    {
+        Boot();
+        Press(KeyCode.RightArrow);
+        for (int i = 0; i < index; i++) Press(KeyCode.RightArrow);
+    }
+
+    protected void Play(int index)
+    {
+        Choose(index);
+        Press(KeyCode.S);
+    }
+
+    protected static T Field<T>(object target, string name)
+    {
+        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+    }
+
+    protected static int Lit()
+    {
+        return UnityEngine.Object.FindObjectsOfType(typeof(SpriteRenderer)).Length;
+    }
+}
