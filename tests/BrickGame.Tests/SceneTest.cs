@@ -17,6 +17,10 @@ public abstract class SceneTest : IDisposable
         Environment.SetEnvironmentVariable("BRICKGAME_DATA", dataPath);
         Environment.SetEnvironmentVariable("BRICKGAME_VERSION_URL", "http://127.0.0.1:9/version.json");
         PlayerLoop.Reset();
+        GoogleMobileAds.Api.InterstitialAd.shownCount = 0;
+        AudioSource.played.Clear();
+        Application.openedUrls.Clear();
+        Debug.logs.Clear();
         UnityEngine.Random.InitState(7);
         foreach (FieldInfo field in typeof(SaveManager).GetFields(BindingFlags.Static | BindingFlags.Public))
         {
@@ -52,6 +56,19 @@ public abstract class SceneTest : IDisposable
     {
         PlayerLoop.Press(key);
         Frames(2);
+    }
+
+    protected static void Hold(KeyCode key, float seconds)
+    {
+        PlayerLoop.Hold(key);
+        Seconds(seconds);
+        PlayerLoop.Release(key);
+        Frames(2);
+    }
+
+    protected static object Call(object target, string method, params object[] args)
+    {
+        return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
     }
 
     // From the logo into the game menu, then Right until the game with that menu index shows.
