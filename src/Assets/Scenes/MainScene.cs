@@ -272,6 +272,247 @@ public static class MainScene
         game.pingPongManagerPrefab.AddComponent<PingPongManager>();
 
         BuildTetris(game);
+        BuildTank(game);
+        BuildRacing(game);
+        BuildSnakeAndFrog(game);
+        BuildShooting(game);
+        BuildBallGames(game);
+    }
+
+    // A tank: barrel, body and wheels round its centre, facing up.
+    static readonly float[] tank = { 0, 1, -1, 0, 0, 0, 1, 0, -1, -1, 1, -1 };
+    // An explosion, four by four round where it is shown.
+    static readonly float[] blast = { -1, -2, 2, -2, 0, -1, 1, -1, 0, 0, 1, 0, -1, 1, 2, 1 };
+    // A car: nose, body, tail and wheels round its centre.
+    static readonly float[] car = { 0, 1, -1, 0, 0, 0, 1, 0, 0, -1, -1, -2, 1, -2 };
+
+    // A prefab that is one block itself, with the given script.
+    static GameObject Lone<T>(string name) where T : Component
+    {
+        GameObject prefab = Prefab(name);
+        prefab.AddComponent<SpriteRenderer>();
+        if (typeof(T) != typeof(SpriteRenderer))
+        {
+            prefab.AddComponent<T>();
+        }
+        return prefab;
+    }
+
+    static void BuildTank(GameManager game)
+    {
+        TankManager manager = game.tankManagerPrefab.GetComponent<TankManager>();
+        GameObject playerBullet = Lone<BulletTankPlayerController>("BulletPlayer");
+        GameObject enemyBullet = Lone<BulletTankEnemyController>("BulletEnemy");
+        manager.tankPlayerPrefab = Blocks("TankPlayer", tank);
+        manager.tankPlayerPrefab.AddComponent<TankPlayerController>().bulletTankPlayerPrefab = playerBullet;
+        manager.tankEnemyPrefab = Blocks("TankEnemy", tank);
+        manager.tankEnemyPrefab.AddComponent<TankEnemyController>().bulletTankEnemyPrefab = enemyBullet;
+        // The boss faces down; its barrel's tip, three cells below its centre, is where it can be hit.
+        manager.tankEnemyBossPrefab = Blocks("TankBoss", -1, 1, 0, 1, 1, 1, -1, 0, 0, 0, 1, 0, -1, -1, 0, -1, 1, -1, 0, -2, 0, -3);
+        manager.tankEnemyBossPrefab.AddComponent<TankEnemyBossController>().bulletTankEnemyPrefab = enemyBullet;
+        manager.tankPlayerHorizontalPrefab = Blocks("TankPlayerHorizontal", tank);
+        manager.tankPlayerHorizontalPrefab.AddComponent<TankPlayerHorizontalController>().bulletTankPlayerPrefab = playerBullet;
+        manager.destroyTankEffectPrefab = Blocks("Explosion", blast);
+        manager.destroyTankBossEffectPrefab = manager.destroyTankEffectPrefab;
+    }
+
+    static void BuildRacing(GameManager game)
+    {
+        RacingManager racing = game.racingManagerPrefab.GetComponent<RacingManager>();
+        racing.racerPlayerPrefab = Blocks("Racer", car);
+        racing.racerPlayerPrefab.AddComponent<RacerController>();
+        racing.racerEnemyPrefab = Blocks("RacerEnemy", car);
+        racing.separatorPrefab = Blocks("Separator", 0, 0, 0, 1, 0, 2);
+        racing.destroyRacerEffectPrefab = Blocks("Crash", blast);
+
+        RacingTwoManager racingTwo = game.racingTwoManagerPrefab.GetComponent<RacingTwoManager>();
+        racingTwo.racerPlayerPrefab = Blocks("Racer", car);
+        racingTwo.racerPlayerPrefab.AddComponent<RacerTwoController>();
+        GameObject side = Prefab("Separator");
+        for (int y = 0; y < 20; y++)
+        {
+            Block(side.transform, 0, y);
+        }
+        racingTwo.seperatorPrefab = side;
+        racingTwo.destroyRacerEffectPrefab = racing.destroyRacerEffectPrefab;
+        racingTwo.firstObstaclePrefab = Obstacle(-1, ObstacleType.Right, 20, 1, 8);
+        // A wall of one column on the left or on the right of the road, in every level once.
+        racingTwo.listBaseObstaclePrefab = new System.Collections.Generic.List<GameObject> { Obstacle(0, ObstacleType.Left, 4, 2, 8), Obstacle(1, ObstacleType.Right, 4, 1, 7) };
+    }
+
+    // A Racing Two obstacle: a road from leftPos to rightPos, walled on the other cells between the sides.
+    static GameObject Obstacle(int id, ObstacleType type, int height, int leftPos, int rightPos)
+    {
+        Obstacle obstacle = Prefab("Obstacle").AddComponent<Obstacle>();
+        obstacle.id = id;
+        obstacle.type = type;
+        obstacle.height = height;
+        obstacle.leftPos = leftPos;
+        obstacle.rightPos = rightPos;
+        obstacle.lastDots = new System.Collections.Generic.List<Transform>();
+        obstacle.countInLevel = new CountInLevel[10];
+        for (int level = 0; level < 10; level++)
+        {
+            obstacle.countInLevel[level].count = 1;
+        }
+        for (int x = 1; x < 9; x++)
+        {
+            if (x < leftPos || x > rightPos)
+            {
+                for (int y = 0; y < height; y++)
+                {
+                    GameObject block = Block(obstacle.transform, x, y);
+                    if (y == 0)
+                    {
+                        obstacle.lastDots.Add(block.transform);
+                    }
+                }
+            }
+        }
+        return obstacle.gameObject;
+    }
+
+    static void BuildSnakeAndFrog(GameManager game)
+    {
+        SnakeManager snake = game.snakeManagerPrefab.GetComponent<SnakeManager>();
+        snake.snakePlayerPrefab = Blocks("SnakeHead", 0, 0);
+        snake.snakePlayerPrefab.AddComponent<SnakePlayerController>();
+        snake.partPrefab = Blocks("SnakePart", 0, 0);
+        snake.foodPrefab = Blocks("Food", 0, 0);
+        snake.destroySnakeEffectPrefab = Blocks("Crash", blast);
+        // Levels 2 to 10: a wall across row 15, one cell longer each level.
+        snake.listObstaclesPrefab = new System.Collections.Generic.List<GameObject>();
+        for (int level = 2; level <= 10; level++)
+        {
+            GameObject obstacle = Prefab("SnakeObstacle");
+            for (int x = 1; x <= Mathf.Min(level, 9); x++)
+            {
+                Block(obstacle.transform, x, 15);
+            }
+            snake.listObstaclesPrefab.Add(obstacle);
+        }
+
+        FrogManager frog = game.frogManagerPrefab.GetComponent<FrogManager>();
+        frog.frogPlayerPrefab = Lone<Animator>("Frog");
+        frog.frogPlayerPrefab.AddComponent<FrogPlayer>();
+        frog.destroyFrogEffectPrefab = Blocks("Crash", blast);
+        // The far bank's edge, one row above the bank of levels 1-2, 3-4, 5-6, 7-8 and 9-10.
+        frog.listRiverSidePrefab = new System.Collections.Generic.List<GameObject>();
+        for (int i = 0; i < 5; i++)
+        {
+            GameObject riverSide = Prefab("RiverSide");
+            for (int x = 0; x < 10; x++)
+            {
+                Block(riverSide.transform, x, 11 + 2 * i);
+            }
+            frog.listRiverSidePrefab.Add(riverSide);
+        }
+        // Rows of crocodiles, each two or three cells long, as many variants as a level takes.
+        frog.listOneCrocodilePrefab = new System.Collections.Generic.List<GameObject>();
+        frog.listTwoCrocodilePrefab = new System.Collections.Generic.List<GameObject>();
+        frog.listThreeCrocodilePrefab = new System.Collections.Generic.List<GameObject>();
+        for (int v = 0; v < 3; v++)
+        {
+            frog.listOneCrocodilePrefab.Add(Crocodiles(3 * v, 3 * v + 1, 3 * v + 2));
+        }
+        for (int v = 0; v < 5; v++)
+        {
+            frog.listTwoCrocodilePrefab.Add(Crocodiles(v, v + 1, v + 2, v + 5, v + 6));
+        }
+        for (int v = 0; v < 2; v++)
+        {
+            frog.listThreeCrocodilePrefab.Add(Crocodiles(v, v + 1, v + 3, v + 4, v + 7, v + 8));
+        }
+    }
+
+    static GameObject Crocodiles(params int[] cells)
+    {
+        GameObject row = Prefab("Crocodiles");
+        foreach (int x in cells)
+        {
+            Block(row.transform, x, 0);
+        }
+        row.AddComponent<Crocodile>();
+        return row;
+    }
+
+    static void BuildShooting(GameManager game)
+    {
+        SupplementShootingManager supplement = game.supplementManagerPrefab.GetComponent<SupplementShootingManager>();
+        supplement.suppletShootingPlayerPrefab = Blocks("Gun", 0, 0, 0, 1);
+        supplement.suppletShootingPlayerPrefab.AddComponent<SupplementShootingPlayer>().bulletPrefab = Lone<BulletSupplementShooting>("Bullet");
+        supplement.minoPrefab = Lone<SpriteRenderer>("Mino");
+        supplement.destroyPlayerEffectPrefab = Blocks("Crash", blast);
+
+        ShootingPlayersManager shooting = game.shootingPlayerManagerPrefab.GetComponent<ShootingPlayersManager>();
+        shooting.shootingPlayerPrefab = Blocks("Shooter", -1, 0, 0, 0, 1, 0, 0, 1);
+        shooting.shootingPlayerPrefab.AddComponent<ShootingPlayer>().bulletPrefab = Lone<BulletShootingPlayer>("Bullet");
+        shooting.minoPrefab = supplement.minoPrefab;
+        shooting.bulletEnemyPrefab = Lone<SpriteRenderer>("BulletEnemy");
+        shooting.destroyPlayerEffectPrefab = supplement.destroyPlayerEffectPrefab;
+    }
+
+    static void BuildBallGames(GameManager game)
+    {
+        BrickBreakerManager brickBreaker = game.brickBreakerManagerPrefab.GetComponent<BrickBreakerManager>();
+        RacketPlayer racket = Blocks("Racket", -1, 0, 0, 0, 1, 0).AddComponent<RacketPlayer>();
+        racket.leftEdge = racket.transform.GetChild(0);
+        racket.rightEdge = racket.transform.GetChild(2);
+        brickBreaker.racketPlayerPrefab = racket.gameObject;
+        brickBreaker.ballPrefab = Lone<BallController>("Ball");
+        brickBreaker.destroyBallEffectPrefab = Blocks("Miss", blast);
+        // Level n: full rows of bricks from the top, one more row every third level.
+        brickBreaker.listObstaclesPrefab = new System.Collections.Generic.List<GameObject>();
+        for (int level = 1; level <= 10; level++)
+        {
+            GameObject bricks = Prefab("Bricks");
+            for (int y = 19; y > 19 - (level + 2) / 3; y--)
+            {
+                for (int x = 0; x < 10; x++)
+                {
+                    Block(bricks.transform, x, y);
+                }
+            }
+            brickBreaker.listObstaclesPrefab.Add(bricks);
+        }
+
+        PingPongManager pingPong = game.pingPongManagerPrefab.GetComponent<PingPongManager>();
+        PaddlePlayer paddle = Blocks("Paddle", -1, 0, 0, 0, 1, 0).AddComponent<PaddlePlayer>();
+        paddle.leftEdge = paddle.transform.GetChild(0);
+        paddle.rightEdge = paddle.transform.GetChild(2);
+        pingPong.paddlePlayerPrefab = paddle.gameObject;
+        pingPong.pongPrefab = Lone<PongController>("Pong");
+        pingPong.destroyPongEffectPrefab = brickBreaker.destroyBallEffectPrefab;
+        // Level n: n bricks across row 12, and the enemy paddle sliding along row 17.
+        pingPong.listObstaclesPrefab = new System.Collections.Generic.List<GameObject>();
+        for (int level = 1; level <= 10; level++)
+        {
+            GameObject layout = Prefab("Layout");
+            GameObject bricks = Make("Bricks", layout.transform);
+            for (int x = 0; x < level; x++)
+            {
+                Block(bricks.transform, x, 12);
+            }
+            GameObject enemy = Make("PaddleEnemy", layout.transform, 0, 17);
+            for (int x = 0; x < 3; x++)
+            {
+                Block(enemy.transform, x, 0);
+            }
+            PaddleEnemy paddleEnemy = enemy.AddComponent<PaddleEnemy>();
+            Set(paddleEnemy, "minPosX", 0);
+            Set(paddleEnemy, "maxPosX", 7);
+            pingPong.listObstaclesPrefab.Add(layout);
+        }
+
+        MatchThreeManager matchThree = game.matchThreeManagerPrefab.GetComponent<MatchThreeManager>();
+        matchThree.listMinosPrefab = new System.Collections.Generic.List<GameObject>
+        {
+            Blocks("Mino", 0, 1, 1, 1, 2, 1, 1, 0),
+            Blocks("Mino", 1, 1, 0, 0, 1, 0, 2, 0),
+            Blocks("Mino", 0, 1, 2, 1, 0, 0, 1, 0, 2, 0),
+            Blocks("Mino", 0, 1, 1, 1, 2, 1, 0, 0, 2, 0),
+        };
+        matchThree.destroyMinoEffectPrefab = Blocks("Effect", blast);
     }
 
     // The seven tetrominoes, four blocks round the pivot; the O does not turn, I, S and Z have two positions.
