@@ -90,6 +90,16 @@ public abstract class SceneTest : IDisposable
         return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
     }
 
+    protected static int Lives()
+    {
+        int lives = 0;
+        foreach (Transform cell in Gui.playerHealth.transform)
+        {
+            lives += cell.gameObject.activeSelf ? 1 : 0;
+        }
+        return lives;
+    }
+
     protected static int Lit()
     {
         return UnityEngine.Object.FindObjectsOfType(typeof(SpriteRenderer)).Length;
