@@ -4,12 +4,7 @@ using Xunit;
 
 public class RacingTests : SceneTest
 {
-    static T[] All<T>() { return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 
-    static void SetPrivate(object target, string field, object value)
-    {
-        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
-    }
 
     [Fact]
     public void RacingSwitchesLanesAndScoresPassedCarsFasterWhileHeld()

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -83,6 +84,13 @@ public abstract class SceneTest : IDisposable
     {
         Choose(index);
         Press(KeyCode.S);
+    }
+
+    protected static T[] All<T>() { return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
+
+    protected static void SetPrivate(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
     }
 
     protected static T Field<T>(object target, string name)

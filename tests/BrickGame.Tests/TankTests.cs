@@ -6,7 +6,6 @@ public class TankTests : SceneTest
 {
     static TankManager Tank { get { return Singleton<TankManager>.Instance; } }
 
-    static T[] All<T>() { return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 
     static GameObject PlayerBullet() { return All<TankPlayerController>().Single().bulletTankPlayerPrefab; }
 
@@ -94,7 +93,7 @@ public class TankTests : SceneTest
         SaveManager.speed = 2;
         StartQuiet();
         Seconds(1.5f);
-        typeof(TankManager).GetField("numberEnemiesIsDefeat", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(Tank, 49);
+        SetPrivate(Tank, "numberEnemiesIsDefeat", 49);
         Shoot(PlayerBullet(), All<TankEnemyController>()[0].transform.position, new Vector3(0, 1, 0));
         Assert.True(Tank.isFightWithBoss);
         Assert.Equal("3", Gui.statusGameValue.text);
@@ -111,7 +110,7 @@ public class TankTests : SceneTest
     public void LastLifeLostEndsTheGame()
     {
         StartQuiet();
-        typeof(TankManager).GetField("tankPlayerHealth", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(Tank, 1);
+        SetPrivate(Tank, "tankPlayerHealth", 1);
         Shoot(EnemyBullet, new Vector3(4, 9, 0), new Vector3(0, -1, 0));
         Seconds(3);
         Assert.Equal(PlayGameStatus.None, Game.playGameStatus);
