@@ -17,6 +17,12 @@ public abstract class SceneTest : IDisposable
     {
         Environment.SetEnvironmentVariable("BRICKGAME_DATA", dataPath);
         Environment.SetEnvironmentVariable("BRICKGAME_VERSION_URL", "http://127.0.0.1:9/version.json");
+        Restart();
+    }
+
+    // A fresh process: the scene, the static state and the stand-ins' records are new; the save folder stays.
+    protected static void Restart()
+    {
         PlayerLoop.Reset();
         GoogleMobileAds.Api.InterstitialAd.shownCount = 0;
         AudioSource.played.Clear();
