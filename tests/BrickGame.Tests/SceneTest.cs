@@ -25,6 +25,9 @@ public abstract class SceneTest : IDisposable
     {
         PlayerLoop.Reset();
         GoogleMobileAds.Api.InterstitialAd.shownCount = 0;
+        GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
+        GooglePlayGames.PlayGamesPlatform.Instance.scores.Clear();
+        AndroidJavaObject.startedActivities.Clear();
         AudioSource.played.Clear();
         Application.openedUrls.Clear();
         Debug.logs.Clear();
