@@ -19,6 +19,16 @@ public class BallGameTests : SceneTest
         return ball;
     }
 
+    static void ThrowPong(Vector3 cell, PongDirection direction)
+    {
+        Press(KeyCode.Space);
+        PongController pong = All<PongController>().Single();
+        pong.StopAllCoroutines();
+        pong.transform.position = cell;
+        pong.direction = direction;
+        pong.Move();
+    }
+
     void Launch(int game)
     {
         Play(game);
@@ -108,12 +118,7 @@ public class BallGameTests : SceneTest
         float before = enemy.position.x;
         Seconds(0.5f);
         Assert.NotEqual(before, enemy.position.x);
-        Press(KeyCode.Space);
-        PongController pong = All<PongController>().Single();
-        pong.StopAllCoroutines();
-        pong.transform.position = new Vector3(8, 19, 0);
-        pong.direction = PongDirection.TopRight;
-        pong.Move();
+        ThrowPong(new Vector3(8, 19, 0), PongDirection.TopRight);
         Seconds(0.5f);
         Assert.Equal("100", Gui.currentScore.text);
         Assert.Equal("1/10", Gui.statusGameValue.text);
@@ -124,12 +129,7 @@ public class BallGameTests : SceneTest
     public void PingPongMissCostsALife()
     {
         Play(15);
-        Press(KeyCode.Space);
-        PongController pong = All<PongController>().Single();
-        pong.StopAllCoroutines();
-        pong.transform.position = new Vector3(1, 2, 0);
-        pong.direction = PongDirection.BottomLeft;
-        pong.Move();
+        ThrowPong(new Vector3(1, 2, 0), PongDirection.BottomLeft);
         Seconds(1.8f);
         Assert.Equal(3, Lives());
     }

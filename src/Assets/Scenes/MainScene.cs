@@ -61,6 +61,17 @@ public static class MainScene
         return button;
     }
 
+    // A closed menu with its text and two buttons, pressed by 1 and 2.
+    static GameObject Menu(string name, Transform canvas, string text, string one, Action onOne, string two, Action onTwo)
+    {
+        GameObject menu = Make(name, canvas);
+        MakeText("Text", menu.transform, text);
+        MakeButton(one, menu.transform, KeyCode.Alpha1, onOne);
+        MakeButton(two, menu.transform, KeyCode.Alpha2, onTwo);
+        menu.SetActive(false);
+        return menu;
+    }
+
     // Sets a [SerializeField] private field, as the scene file does.
     static void Set(object target, string field, object value)
     {
@@ -149,30 +160,12 @@ public static class MainScene
         gui.blankBtn.GetComponent<Text>().text = "";
         gui.blankBtn.SetActive(false);
 
-        gui.exitMenu = Make("ExitMenu", canvas);
-        MakeText("Question", gui.exitMenu.transform, "Exit Brick Game?");
-        MakeButton("Exit", gui.exitMenu.transform, KeyCode.Alpha1, gui.ExitGame);
-        MakeButton("Cancel", gui.exitMenu.transform, KeyCode.Alpha2, gui.BackSelectGameMenu);
-        gui.exitMenu.SetActive(false);
-
-        gui.finishMenu = Make("FinishMenu", canvas);
+        gui.exitMenu = Menu("ExitMenu", canvas, "Exit Brick Game?", "Exit", gui.ExitGame, "Cancel", gui.BackSelectGameMenu);
+        gui.finishMenu = Menu("FinishMenu", canvas, "GAME OVER", "Replay", gui.RePlay, "Menu", gui.BackSelectGameMenu);
         gui.currentScoreFinishMenu = MakeText("Your score", gui.finishMenu.transform, "0");
         gui.highScoreFinishMenu = MakeText("High score", gui.finishMenu.transform, "0");
-        MakeButton("Replay", gui.finishMenu.transform, KeyCode.Alpha1, gui.RePlay);
-        MakeButton("Menu", gui.finishMenu.transform, KeyCode.Alpha2, gui.BackSelectGameMenu);
-        gui.finishMenu.SetActive(false);
-
-        gui.feedbackMenu = Make("FeedbackMenu", canvas);
-        MakeText("Question", gui.feedbackMenu.transform, "Do you like Brick Game?");
-        MakeButton("Rate it", gui.feedbackMenu.transform, KeyCode.Alpha1, gui.LeaveFeedBack);
-        MakeButton("Later", gui.feedbackMenu.transform, KeyCode.Alpha2, gui.BackSelectGameMenu);
-        gui.feedbackMenu.SetActive(false);
-
-        gui.notificationMenu = Make("NotificationMenu", canvas);
-        MakeText("News", gui.notificationMenu.transform, "A new version is out");
-        MakeButton("Update", gui.notificationMenu.transform, KeyCode.Alpha1, gui.GoToUpdate);
-        MakeButton("Skip", gui.notificationMenu.transform, KeyCode.Alpha2, gui.SkipNotification);
-        gui.notificationMenu.SetActive(false);
+        gui.feedbackMenu = Menu("FeedbackMenu", canvas, "Do you like Brick Game?", "Rate it", gui.LeaveFeedBack, "Later", gui.BackSelectGameMenu);
+        gui.notificationMenu = Menu("NotificationMenu", canvas, "A new version is out", "Update", gui.GoToUpdate, "Skip", gui.SkipNotification);
 
         VersionManager version = Make("VersionManager", null).AddComponent<VersionManager>();
         ServicesManager services = Make("ServicesManager", null).AddComponent<ServicesManager>();
