@@ -306,7 +306,7 @@ public static class MainScene
         manager.tankPlayerHorizontalPrefab = Blocks("TankPlayerHorizontal", tank);
         manager.tankPlayerHorizontalPrefab.AddComponent<TankPlayerHorizontalController>().bulletTankPlayerPrefab = playerBullet;
         manager.destroyTankEffectPrefab = Blocks("Explosion", blast);
-        manager.destroyTankBossEffectPrefab = manager.destroyTankEffectPrefab;
+        manager.destroyTankBossEffectPrefab = Blocks("BossExplosion", -2, -2, 2, -2, -1, -1, 1, -1, 0, 0, -1, 1, 1, 1, -2, 2, 2, 2);
     }
 
     static void BuildRacing(GameManager game)
