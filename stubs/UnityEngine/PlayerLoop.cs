@@ -343,7 +343,7 @@ namespace UnityEngine
                 Text text = o.GetComponent<Text>();
                 Image image = o.GetComponent<Image>();
                 if (text && text.enabled && text.color.a > 0.5f && text.text != "" && !o.GetComponent<Button>()) items.Add(o.name + ": " + text.text.Replace("\n", " "));
-                if (image && image.sprite && !o.GetComponent<Button>()) items.Add(o.name + ": " + image.sprite.name);
+                if (image && image.sprite && image.color.a > 0.5f && !o.GetComponent<Button>()) items.Add(o.name + ": " + image.sprite.name);
             }
             items.AddRange(ActiveButtons().Where(b => b.key != KeyCode.None).Select(b => "[" + KeyName(b.key) + "] " + b.GetComponent<Text>()?.text.Replace("\n", " ")));
             int width = 0;

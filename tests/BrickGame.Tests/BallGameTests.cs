@@ -43,9 +43,14 @@ public class BallGameTests : SceneTest
         Press(KeyCode.RightArrow);
         Assert.Equal(new Vector3(6, 1, 0), ball.position);
         Assert.Equal(6, All<RacketPlayer>().Single().transform.position.x);
+        Hold(KeyCode.LeftArrow, 1);
+        Assert.Equal(new Vector3(1, 1, 0), ball.position);
+        Hold(KeyCode.RightArrow, 1);
+        Assert.Equal(new Vector3(7, 1, 0), ball.position);
+        AssertNoException();
         Press(KeyCode.Space);
         Seconds(0.3f);
-        Assert.Equal(new Vector3(8, 3, 0), ball.position);
+        Assert.Equal(new Vector3(9, 3, 0), ball.position);
     }
 
     [Fact]
@@ -77,12 +82,13 @@ public class BallGameTests : SceneTest
     }
 
     [Theory]
-    [InlineData(2, BallDirection.TopLeft)]
-    [InlineData(4, BallDirection.TopRight)]
-    public void RacketEndTurnsTheBallBack(int fromX, BallDirection turned)
+    [InlineData(2, BallDirection.BottomRight, BallDirection.TopLeft)]
+    [InlineData(4, BallDirection.BottomRight, BallDirection.TopRight)]
+    [InlineData(9, BallDirection.BottomLeft, BallDirection.TopRight)]
+    public void RacketEndTurnsTheBallBack(int fromX, BallDirection heading, BallDirection turned)
     {
         Launch(6);
-        BallController ball = Throw(new Vector3(fromX, 2, 0), BallDirection.BottomRight);
+        BallController ball = Throw(new Vector3(fromX, 2, 0), heading);
         Seconds(0.35f);
         Assert.Equal(turned, ball.direction);
         Assert.Equal(4, Lives());
@@ -123,6 +129,18 @@ public class BallGameTests : SceneTest
         Assert.Equal("100", Gui.currentScore.text);
         Assert.Equal("1/10", Gui.statusGameValue.text);
         Assert.Equal(100, SaveManager.highScorePingPong);
+    }
+
+    [Fact]
+    public void PaddleCarriesThePongBetweenTheWalls()
+    {
+        Play(15);
+        Transform pong = All<PongController>().Single().transform;
+        Hold(KeyCode.LeftArrow, 1);
+        Assert.Equal(new Vector3(1, 1, 0), pong.position);
+        Hold(KeyCode.RightArrow, 1);
+        Assert.Equal(new Vector3(7, 1, 0), pong.position);
+        AssertNoException();
     }
 
     [Fact]

@@ -11,7 +11,7 @@ public class PlayTests : SceneTest
         Play(0);
         Press(KeyCode.S);
         Assert.Equal(0, Time.timeScale);
-        Assert.Equal(1, Gui.pauseImage.color.a);
+        Assert.Contains("PauseSign: on", PlayerLoop.Draw());
         TextOnOff blink = Gui.pauseNotification.GetComponent<TextOnOff>();
         Assert.True(blink.enabled);
         Seconds(0.6f);
@@ -20,6 +20,7 @@ public class PlayTests : SceneTest
         Assert.Equal(1, Time.timeScale);
         Assert.False(blink.enabled);
         Assert.True(Gui.pauseNotification.enabled);
+        Assert.DoesNotContain("PauseSign: on", PlayerLoop.Draw());
     }
 
     [Fact]
@@ -114,8 +115,10 @@ public class PlayTests : SceneTest
         Choose(0);
         AudioManager audio = Singleton<AudioManager>.Instance;
         Assert.True(audio.musicPlayer.isPlaying);
+        Assert.Contains("SoundSign: on", PlayerLoop.Draw());
         Press(KeyCode.M);
         Assert.Equal(0, SaveManager.audioEnabled);
+        Assert.DoesNotContain("SoundSign: on", PlayerLoop.Draw());
         Assert.False(audio.musicPlayer.isPlaying);
         AudioSource.played.Clear();
         Press(KeyCode.RightArrow);
@@ -126,6 +129,7 @@ public class PlayTests : SceneTest
         Assert.False(Singleton<AudioManager>.Instance.musicPlayer.isPlaying);
         Press(KeyCode.M);
         Assert.Equal(1, SaveManager.audioEnabled);
+        Assert.Contains("SoundSign: on", PlayerLoop.Draw());
         Assert.Contains("buttonClick", AudioSource.played);
     }
 

@@ -76,6 +76,8 @@ public abstract class SceneTest : IDisposable
         Frames(2);
     }
 
+    protected static void AssertNoException() { Assert.DoesNotContain(PlayerLoop.messages, m => m.Contains("Exception")); }
+
     protected static object Call(object target, string method, params object[] args)
     {
         return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);

@@ -104,10 +104,12 @@ public static class MainScene
         gui.statusGameValue = MakeText("Goal", canvas, "");
         gui.pauseImage = Make("PauseSign", canvas).AddComponent<Image>();
         gui.pauseImage.color = new Color(1.0f, 1.0f, 1.0f, 70.0f / 255f);
+        gui.pauseImage.sprite = new Sprite { name = "on" };
         gui.pauseNotification = MakeText("Pause", canvas, "PAUSE");
         gui.pauseNotification.color = new Color(0.0f, 0.0f, 0.0f, 70.0f / 255f);
         gui.pauseNotification.gameObject.AddComponent<TextOnOff>().enabled = false;
         gui.audioImage = Make("SoundSign", canvas).AddComponent<Image>();
+        gui.audioImage.sprite = new Sprite { name = "on" };
         gui.boyAnimator = Make("Boy", canvas).AddComponent<Animator>();
         gui.playerHealth = Make("Health", canvas);
         for (int i = 0; i < 4; i++)
@@ -448,9 +450,9 @@ public static class MainScene
     static void BuildBallGames(GameManager game)
     {
         BrickBreakerManager brickBreaker = game.brickBreakerManagerPrefab.GetComponent<BrickBreakerManager>();
-        RacketPlayer racket = Blocks("Racket", -1, 0, 0, 0, 1, 0).AddComponent<RacketPlayer>();
+        RacketPlayer racket = Blocks("Racket", -1, 0, 0, 0, 1, 0, 2, 0).AddComponent<RacketPlayer>();
         racket.leftEdge = racket.transform.GetChild(0);
-        racket.rightEdge = racket.transform.GetChild(2);
+        racket.rightEdge = racket.transform.GetChild(3);
         brickBreaker.racketPlayerPrefab = racket.gameObject;
         brickBreaker.ballPrefab = Lone<BallController>("Ball");
         brickBreaker.destroyBallEffectPrefab = Blocks("Miss", blast);
@@ -470,9 +472,9 @@ public static class MainScene
         }
 
         PingPongManager pingPong = game.pingPongManagerPrefab.GetComponent<PingPongManager>();
-        PaddlePlayer paddle = Blocks("Paddle", -1, 0, 0, 0, 1, 0).AddComponent<PaddlePlayer>();
+        PaddlePlayer paddle = Blocks("Paddle", -1, 0, 0, 0, 1, 0, 2, 0).AddComponent<PaddlePlayer>();
         paddle.leftEdge = paddle.transform.GetChild(0);
-        paddle.rightEdge = paddle.transform.GetChild(2);
+        paddle.rightEdge = paddle.transform.GetChild(3);
         pingPong.paddlePlayerPrefab = paddle.gameObject;
         pingPong.pongPrefab = Lone<PongController>("Pong");
         pingPong.destroyPongEffectPrefab = brickBreaker.destroyBallEffectPrefab;
