@@ -29,6 +29,16 @@ public class BallGameTests : SceneTest
         pong.Move();
     }
 
+    // Holds Left, then Right: the bat stops at each wall with the ball riding it, and no move logs an exception.
+    static void CarryToBothWalls(Transform ball)
+    {
+        Hold(KeyCode.LeftArrow, 1);
+        Assert.Equal(new Vector3(1, 1, 0), ball.position);
+        Hold(KeyCode.RightArrow, 1);
+        Assert.Equal(new Vector3(7, 1, 0), ball.position);
+        AssertNoException();
+    }
+
     void Launch(int game)
     {
         Play(game);
@@ -43,11 +53,7 @@ public class BallGameTests : SceneTest
         Press(KeyCode.RightArrow);
         Assert.Equal(new Vector3(6, 1, 0), ball.position);
         Assert.Equal(6, All<RacketPlayer>().Single().transform.position.x);
-        Hold(KeyCode.LeftArrow, 1);
-        Assert.Equal(new Vector3(1, 1, 0), ball.position);
-        Hold(KeyCode.RightArrow, 1);
-        Assert.Equal(new Vector3(7, 1, 0), ball.position);
-        AssertNoException();
+        CarryToBothWalls(ball);
         Press(KeyCode.Space);
         Seconds(0.3f);
         Assert.Equal(new Vector3(9, 3, 0), ball.position);
@@ -136,11 +142,7 @@ public class BallGameTests : SceneTest
     {
         Play(15);
         Transform pong = All<PongController>().Single().transform;
-        Hold(KeyCode.LeftArrow, 1);
-        Assert.Equal(new Vector3(1, 1, 0), pong.position);
-        Hold(KeyCode.RightArrow, 1);
-        Assert.Equal(new Vector3(7, 1, 0), pong.position);
-        AssertNoException();
+        CarryToBothWalls(pong);
     }
 
     [Fact]

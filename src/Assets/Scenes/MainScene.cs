@@ -280,6 +280,8 @@ public static class MainScene
     static readonly float[] blast = { -1, -2, 2, -2, 0, -1, 1, -1, 0, 0, 1, 0, -1, 1, 2, 1 };
     // A car: nose, body, tail and wheels round its centre.
     static readonly float[] car = { 0, 1, -1, 0, 0, 0, 1, 0, 0, -1, -1, -2, 1, -2 };
+    // The racket and the paddle: four blocks, their edges the first and the last.
+    static readonly float[] bat = { -1, 0, 0, 0, 1, 0, 2, 0 };
 
     // A prefab that is one block itself, with the given script.
     static GameObject Lone<T>(string name) where T : Component
@@ -450,7 +452,7 @@ public static class MainScene
     static void BuildBallGames(GameManager game)
     {
         BrickBreakerManager brickBreaker = game.brickBreakerManagerPrefab.GetComponent<BrickBreakerManager>();
-        RacketPlayer racket = Blocks("Racket", -1, 0, 0, 0, 1, 0, 2, 0).AddComponent<RacketPlayer>();
+        RacketPlayer racket = Blocks("Racket", bat).AddComponent<RacketPlayer>();
         racket.leftEdge = racket.transform.GetChild(0);
         racket.rightEdge = racket.transform.GetChild(3);
         brickBreaker.racketPlayerPrefab = racket.gameObject;
@@ -472,7 +474,7 @@ public static class MainScene
         }
 
         PingPongManager pingPong = game.pingPongManagerPrefab.GetComponent<PingPongManager>();
-        PaddlePlayer paddle = Blocks("Paddle", -1, 0, 0, 0, 1, 0, 2, 0).AddComponent<PaddlePlayer>();
+        PaddlePlayer paddle = Blocks("Paddle", bat).AddComponent<PaddlePlayer>();
         paddle.leftEdge = paddle.transform.GetChild(0);
         paddle.rightEdge = paddle.transform.GetChild(3);
         pingPong.paddlePlayerPrefab = paddle.gameObject;
