@@ -164,6 +164,7 @@ public class SupplementShootingManager : Singleton<SupplementShootingManager> {
         currentLines = 0;
         levelMultiScore = 1;
         isClearingRow = false;
+        listMinoFullRow.Clear();
     }
 
     bool GridAvaibleToMoveDown() {

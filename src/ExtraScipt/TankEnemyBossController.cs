@@ -61,7 +61,7 @@ public class TankEnemyBossController : MonoBehaviour {
     }
 
     IEnumerator Fire() {
-        float randomTimerBetween2Bullet = Random.Range(1, 2);
+        float randomTimerBetween2Bullet = Random.Range(1f, 2f);
         yield return new WaitForSeconds(randomTimerBetween2Bullet);
 
         GameObject bulletTankEnemy = Instantiate(bulletTankEnemyPrefab, transform.position + new Vector3(0, -3,0), Quaternion.identity);

@@ -62,6 +62,32 @@ public class ShootingTests : SceneTest
         Assert.Equal(3, Lives());
     }
 
+    static void Put(int x, int y)
+    {
+        Supplement.UpdateGrid(Object.Instantiate(Supplement.minoPrefab, new Vector3(x, y, 0), Quaternion.identity).transform);
+    }
+
+    [Fact]
+    public void LifeLostWhileARowClearsLeavesTheNextClearWhole()
+    {
+        Play(4);
+        for (int x = 0; x < 10; x++) Put(x, x == 4 ? 19 : 18);
+        Put(0, 2);
+        // The rows come down 210 frames after the start, the frame in which this shot fills row 18.
+        Frames(210 - 17);
+        Press(KeyCode.Space);
+        Seconds(3);
+        Assert.Equal("0", Gui.currentScore.text);
+        Assert.Equal(3, Lives());
+        for (int x = 0; x < 10; x++) if (x != 4) Put(x, 19);
+        Press(KeyCode.Space);
+        while (Supplement.GetTransformAtGridPosition(new Vector2(4, 19)) == null) Frames(1);
+        Frames(2);
+        Assert.Contains(Enumerable.Range(0, 10), x => !Supplement.GetTransformAtGridPosition(new Vector2(x, 19)).gameObject.activeSelf);
+        Seconds(0.5f);
+        Assert.Equal("100", Gui.currentScore.text);
+    }
+
     [Fact]
     public void ShootingPlayersShotKnocksOutABlock()
     {

@@ -39,6 +39,13 @@ public class SnakeFrogTests : SceneTest
         GameObject newFood = Field<GameObject>(Snake, "food");
         Assert.NotSame(food, newFood);
         Assert.Same(newFood.transform, ((Transform)Call(Snake, "GetTransformAtGridPosition", (Vector2)newFood.transform.position)).parent);
+        // Round a square: the head steps into the cell that the tail leaves in the same move.
+        foreach (KeyCode turn in new[] { KeyCode.UpArrow, KeyCode.LeftArrow, KeyCode.DownArrow })
+        {
+            Press(turn);
+            Seconds(1);
+        }
+        Assert.Equal(new Vector3(4, 0, 0), All<SnakePlayerController>().Single().transform.position);
     }
 
     [Fact]

@@ -414,7 +414,7 @@ public static class MainScene
         }
         for (int v = 0; v < 5; v++)
         {
-            frog.listTwoCrocodilePrefab.Add(Crocodiles(v, v + 1, v + 2, v + 5, v + 6));
+            frog.listTwoCrocodilePrefab.Add(Crocodiles(v, v + 1, v + 2, v + 5, (v + 6) % 10));
         }
         for (int v = 0; v < 2; v++)
         {

@@ -70,6 +70,10 @@ public class AudioManager : Singleton<AudioManager>
             {
                 effectPlayer2.Stop();
             }
+            if (highSpeed)
+            {
+                highSpeed.Stop();
+            }
             
         }
         else

@@ -279,7 +279,7 @@ public class MatchThreeManager : Singleton<MatchThreeManager>
 		}
 		if (!isMovingMinosPlayerUp)
 		{
-			StartCoroutine(MoveMinosPlayerUpProcess());
+			StartCoroutine("MoveMinosPlayerUpProcess");
 		}
 
 

@@ -153,6 +153,8 @@ public class SnakeManager : Singleton<SnakeManager>
 		listPartSnakePlayer[0].transform.position = snakePlayer.transform.position;
 
 		snakePlayer.transform.position += direction;
+		// The last part has left its cell
+		grid[(int)lastPartPos.x, (int)lastPartPos.y] = null;
 
 		//--------------Process--------------		
 		// Change the position of the snake's head.
