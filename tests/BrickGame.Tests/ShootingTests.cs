@@ -73,8 +73,8 @@ public class ShootingTests : SceneTest
         Play(4);
         for (int x = 0; x < 10; x++) Put(x, x == 4 ? 19 : 18);
         Put(0, 2);
-        // The rows come down 210 frames after the start, the frame in which this shot fills row 18.
-        Frames(210 - 17);
+        // The shot takes 17 frames to fill row 18, arriving in the frame in which the rows come down.
+        Frames((int)(SaveManager.timeFallDownSupplementShooting * 60) - 17);
         Press(KeyCode.Space);
         Seconds(3);
         Assert.Equal("0", Gui.currentScore.text);
