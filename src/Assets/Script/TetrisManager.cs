@@ -130,14 +130,14 @@ public class TetrisManager : Singleton<TetrisManager>
 
             if (Singleton<GameManager>.Instance.playGameStatus == PlayGameStatus.PlayTetrisSix)
             {
-                nextTetrisMino = (GameObject)Instantiate(listTetrisMinoPrefabs[UnityEngine.Random.Range(0, listTetrisMinoPrefabs.Count)], new Vector2(5.0f, -1.0f), Quaternion.identity);
+                nextTetrisMino = Instantiate(listTetrisMinoPrefabs[UnityEngine.Random.Range(0, listTetrisMinoPrefabs.Count)], new Vector2(5.0f, -1.0f), Quaternion.identity);
             }
             else
             {
-                nextTetrisMino = (GameObject)Instantiate(listTetrisMinoPrefabs[UnityEngine.Random.Range(0, listTetrisMinoPrefabs.Count)], new Vector2(5.0f, 20.0f), Quaternion.identity);
+                nextTetrisMino = Instantiate(listTetrisMinoPrefabs[UnityEngine.Random.Range(0, listTetrisMinoPrefabs.Count)], new Vector2(5.0f, 20.0f), Quaternion.identity);
             }
 
-            previewTetrisMino = (GameObject)Instantiate(listTetrisMinoPrefabs[UnityEngine.Random.Range(0, listTetrisMinoPrefabs.Count)], previewTetrisMinoPos, Quaternion.identity);
+            previewTetrisMino = Instantiate(listTetrisMinoPrefabs[UnityEngine.Random.Range(0, listTetrisMinoPrefabs.Count)], previewTetrisMinoPos, Quaternion.identity);
 
             listTetrisMinoClone.Add(nextTetrisMino);
             listTetrisMinoClone.Add(previewTetrisMino);
@@ -159,7 +159,7 @@ public class TetrisManager : Singleton<TetrisManager>
             nextTetrisMino = previewTetrisMino;
             nextTetrisMino.GetComponent<TetrisMino>().enabled = true;
 
-            previewTetrisMino = (GameObject)Instantiate(listTetrisMinoPrefabs[UnityEngine.Random.Range(0, listTetrisMinoPrefabs.Count)], previewTetrisMinoPos, Quaternion.identity);
+            previewTetrisMino = Instantiate(listTetrisMinoPrefabs[UnityEngine.Random.Range(0, listTetrisMinoPrefabs.Count)], previewTetrisMinoPos, Quaternion.identity);
             listTetrisMinoClone.Add(previewTetrisMino);
             previewTetrisMino.GetComponent<TetrisMino>().enabled = false;
 

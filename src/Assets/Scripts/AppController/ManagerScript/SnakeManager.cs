@@ -134,7 +134,7 @@ public class SnakeManager : Singleton<SnakeManager>
 		bool eatenFood = false;		
 
 		// Record the last position of the last part
-		Vector2 lastPartPos = (Vector2)listPartSnakePlayer[listPartSnakePlayer.Count - 1].transform.position;
+		Vector2 lastPartPos = listPartSnakePlayer[listPartSnakePlayer.Count - 1].transform.position;
 
 
 		// for check status of the snake

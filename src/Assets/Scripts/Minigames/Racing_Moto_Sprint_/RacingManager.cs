@@ -78,7 +78,7 @@ public class RacingManager : Singleton<RacingManager>
 
     void SpawnRacerPlayer()
     {
-        racerPlayer = (GameObject)Instantiate(racerPlayerPrefab, new Vector3(3, 2, 0), Quaternion.identity);
+        racerPlayer = Instantiate(racerPlayerPrefab, new Vector3(3, 2, 0), Quaternion.identity);
     }
 
     void SpawnSeparators()
@@ -86,14 +86,14 @@ public class RacingManager : Singleton<RacingManager>
         int spacer = 0;
         for (int i = 0; i < 6; i++)
         {
-            listSparatorsLeft.Add((GameObject)Instantiate(separatorPrefab, new Vector3(0, spacer), Quaternion.identity));
+            listSparatorsLeft.Add(Instantiate(separatorPrefab, new Vector3(0, spacer), Quaternion.identity));
             spacer += 4;
         }
 
         spacer = 0;
         for (int i = 0; i < 6; i++)
         {
-            listSparatorsRight.Add((GameObject)Instantiate(separatorPrefab, new Vector3(9, spacer), Quaternion.identity));
+            listSparatorsRight.Add(Instantiate(separatorPrefab, new Vector3(9, spacer), Quaternion.identity));
             spacer += 4;
         }
 
@@ -131,7 +131,7 @@ public class RacingManager : Singleton<RacingManager>
     {
         for (int i = 0; i < 5; i++)
         {
-            racerEnemies.Add((GameObject)Instantiate(racerEnemyPrefab, new Vector3(3, 22), Quaternion.identity));
+            racerEnemies.Add(Instantiate(racerEnemyPrefab, new Vector3(3, 22), Quaternion.identity));
         }
 
         for (int i = 1; i < racerEnemies.Count; i++)
@@ -334,7 +334,7 @@ public class RacingManager : Singleton<RacingManager>
 
     void ShowDestroyRacerEffect(Vector2 pos)
     {
-        GameObject go = (GameObject)Instantiate(destroyRacerEffectPrefab, pos, Quaternion.identity);
+        GameObject go = Instantiate(destroyRacerEffectPrefab, pos, Quaternion.identity);
         Destroy(go, 1.2f);
     }
 

@@ -57,7 +57,7 @@ public class ShootingPlayersManager : Singleton<ShootingPlayersManager> {
 	}
 	
 	private void SpawnBulletEnemy() {
-		bulletEnemy = (GameObject)Instantiate(bulletEnemyPrefab, new Vector3(Random.Range(0, gridWidth), gridHeight, 0), Quaternion.identity);
+		bulletEnemy = Instantiate(bulletEnemyPrefab, new Vector3(Random.Range(0, gridWidth), gridHeight, 0), Quaternion.identity);
 		StartCoroutine(MoveBulletEnemy());
 	}
 	
@@ -186,7 +186,7 @@ public class ShootingPlayersManager : Singleton<ShootingPlayersManager> {
 		if (pos.x >= gridWidth - 2) pos.x = 7;
 		pos.y = 2;
 		
-		GameObject cloneExp = (GameObject)Instantiate(destroyPlayerEffectPrefab, pos, Quaternion.identity);
+		GameObject cloneExp = Instantiate(destroyPlayerEffectPrefab, pos, Quaternion.identity);
 		Destroy(cloneExp, 1.2f);
 	}
 	
@@ -273,13 +273,13 @@ public class ShootingPlayersManager : Singleton<ShootingPlayersManager> {
 			int xv = xValue[randomValue];
 			xValue.RemoveAt(randomValue);
 			
-			GameObject cloneBrickBlock = (GameObject)Instantiate(minoPrefab, new Vector2((float)xv, (float)height), Quaternion.identity);
+			GameObject cloneBrickBlock = Instantiate(minoPrefab, new Vector2(xv, height), Quaternion.identity);
 			UpdateGrid(cloneBrickBlock.transform);
 		}
 	}
 
 	private void SpawnPlayer() {
-		player = (GameObject)Instantiate(shootingPlayerPrefab, new Vector3(4, 0, 0), Quaternion.identity);
+		player = Instantiate(shootingPlayerPrefab, new Vector3(4, 0, 0), Quaternion.identity);
 	}
 			
 	public void FinishGame() {
@@ -377,31 +377,31 @@ public class ShootingPlayersManager : Singleton<ShootingPlayersManager> {
 
 	//constrol functions
 	public void StartMoveRight() {
-		if ((bool)player) {
+		if (player) {
 			player.GetComponent<ShootingPlayer>().shootingPlayerMoveStatus = ShootingPlayerMoveStatus.MoveRight;				
 		}
 	}
 
 	public void StartMoveLeft() {
-		if ((bool)player) {
+		if (player) {
 			player.GetComponent<ShootingPlayer>().shootingPlayerMoveStatus = ShootingPlayerMoveStatus.MoveLeft;			
 		}
 	}
 	
 	public void EndMove() {
-		if ((bool)player) {
+		if (player) {
 			player.GetComponent<ShootingPlayer>().shootingPlayerMoveStatus = ShootingPlayerMoveStatus.EndMoveHorizontal;			
 		}
 	}
 	
 	public void StartFire() {
-		if ((bool)player) {
+		if (player) {
 			player.GetComponent<ShootingPlayer>().shootingPlayerFireStatus = ShootingPlayerFireStatus.StartFire;			
 		}
 	}
 	
 	public void EndFire() {
-		if ((bool)player) {
+		if (player) {
 			player.GetComponent<ShootingPlayer>().shootingPlayerFireStatus = ShootingPlayerFireStatus.EndFire;			
 		}
 	}
