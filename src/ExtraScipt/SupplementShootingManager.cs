@@ -70,7 +70,7 @@ public class SupplementShootingManager : Singleton<SupplementShootingManager> {
 
         if (isPLaying == true) {
 
-            for (int y = 2; y < 20; y++) {
+            for (int y = 2; y < gridHeight; y++) {
                 MoveRowDown(y);
             }
 
@@ -141,7 +141,7 @@ public class SupplementShootingManager : Singleton<SupplementShootingManager> {
     }
 
     private void ResetGameData() {
-        for (int y = 0; y < 20; y++) {
+        for (int y = 0; y < gridHeight; y++) {
             for (int x = 0; x < gridWidth; x++) {
                 if (grid[x, y] != null) {
                     DestroyImmediate(grid[x, y].gameObject);
@@ -190,7 +190,7 @@ public class SupplementShootingManager : Singleton<SupplementShootingManager> {
 
     private void GenerateMapLevel(int level) {
         for(int i = 0; i < (level - 1); i++) {
-            GenerateRow(Random.Range(3, 7), (20 - i - 1));
+            GenerateRow(Random.Range(3, 7), gridHeight - i - 1);
         }
     }
 
