@@ -28,97 +28,97 @@ public class GameManager : Singleton<GameManager> {
 
 	public void PlayTetris() {
 		playGameStatus = PlayGameStatus.PlayTetris;
-		currentGameManagerObj = Instantiate( tetrisManagerPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+		currentGameManagerObj = Instantiate( tetrisManagerPrefab, Vector3.zero, Quaternion.identity );
 		Singleton<TetrisManager>.Instance.StartGame();
 	}
 
 	public void PlayTank() {
 		playGameStatus = PlayGameStatus.PlayTank;
-		currentGameManagerObj = Instantiate( tankManagerPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+		currentGameManagerObj = Instantiate( tankManagerPrefab, Vector3.zero, Quaternion.identity );
 		Singleton<TankManager>.Instance.StartGame();
 	}
 
 	public void PlayRacing() {
 		playGameStatus = PlayGameStatus.PlayRacing;
-		currentGameManagerObj = Instantiate( racingManagerPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+		currentGameManagerObj = Instantiate( racingManagerPrefab, Vector3.zero, Quaternion.identity );
 		Singleton<RacingManager>.Instance.StartGame();
 	}
 
 	public void PlaySnake() {
 		playGameStatus = PlayGameStatus.PlaySnake;
-		currentGameManagerObj = Instantiate( snakeManagerPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+		currentGameManagerObj = Instantiate( snakeManagerPrefab, Vector3.zero, Quaternion.identity );
 		Singleton<SnakeManager>.Instance.StartGame();
 	}
 
 	public void PlaySupplementShooting() {
 		playGameStatus = PlayGameStatus.PlaySupplementShooting;
-		currentGameManagerObj = Instantiate( supplementManagerPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+		currentGameManagerObj = Instantiate( supplementManagerPrefab, Vector3.zero, Quaternion.identity );
 		Singleton<SupplementShootingManager>.Instance.StartGame();
 	}
 
 	public void PlayShootingPlayers() {
 		playGameStatus = PlayGameStatus.PlayShootingPlayers;
-		currentGameManagerObj = Instantiate( shootingPlayerManagerPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+		currentGameManagerObj = Instantiate( shootingPlayerManagerPrefab, Vector3.zero, Quaternion.identity );
 		Singleton<ShootingPlayersManager>.Instance.StartGame();
 	}
 
 	public void PlayBrickBreaker() {
 		playGameStatus = PlayGameStatus.PlayBrickBreaker;
-		currentGameManagerObj = Instantiate( brickBreakerManagerPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+		currentGameManagerObj = Instantiate( brickBreakerManagerPrefab, Vector3.zero, Quaternion.identity );
 		Singleton<BrickBreakerManager>.Instance.StartGame();
 	}
 
 	public void PlayFrog() {
 		playGameStatus = PlayGameStatus.PlayFrog;
-		currentGameManagerObj = Instantiate( frogManagerPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+		currentGameManagerObj = Instantiate( frogManagerPrefab, Vector3.zero, Quaternion.identity );
 		Singleton<FrogManager>.Instance.StartGame();
 	}
 
 	public void PlayMatchThree() {
 		playGameStatus = PlayGameStatus.PlayMatchThree;
-		currentGameManagerObj = Instantiate( matchThreeManagerPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+		currentGameManagerObj = Instantiate( matchThreeManagerPrefab, Vector3.zero, Quaternion.identity );
 		Singleton<MatchThreeManager>.Instance.StartGame();
 	}
 
 	public void PlayTetrisTwo() {
 		playGameStatus = PlayGameStatus.PlayTetrisTwo;
-		currentGameManagerObj = Instantiate( tetrisManagerPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+		currentGameManagerObj = Instantiate( tetrisManagerPrefab, Vector3.zero, Quaternion.identity );
 		Singleton<TetrisManager>.Instance.StartGame();
 	}
 
 	public void PlayTetrisThree() {
 		playGameStatus = PlayGameStatus.PlayTetrisThree;
-		currentGameManagerObj = Instantiate( tetrisManagerPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+		currentGameManagerObj = Instantiate( tetrisManagerPrefab, Vector3.zero, Quaternion.identity );
 		Singleton<TetrisManager>.Instance.StartGame();
 	}
 
 	public void PlayTetrisFour() {
 		playGameStatus = PlayGameStatus.PlayTetrisFour;
-		currentGameManagerObj = Instantiate( tetrisManagerPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+		currentGameManagerObj = Instantiate( tetrisManagerPrefab, Vector3.zero, Quaternion.identity );
 		Singleton<TetrisManager>.Instance.StartGame();
 	}
 
 	public void PlayTetrisFive() {
 		playGameStatus = PlayGameStatus.PlayTetrisFive;
-		currentGameManagerObj = Instantiate( tetrisFiveManagerPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+		currentGameManagerObj = Instantiate( tetrisFiveManagerPrefab, Vector3.zero, Quaternion.identity );
 		Singleton<TetrisFiveManager>.Instance.StartGame();
 	}
 
 	public void PlayTetrisSix() {
 		playGameStatus = PlayGameStatus.PlayTetrisSix;
-		currentGameManagerObj = Instantiate( tetrisManagerPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+		currentGameManagerObj = Instantiate( tetrisManagerPrefab, Vector3.zero, Quaternion.identity );
 		Singleton<TetrisManager>.Instance.StartGame();
 	}
 
 	public void PlayRacingTwo() {
 		playGameStatus = PlayGameStatus.PlayRacingTwo;
-		currentGameManagerObj = Instantiate( racingTwoManagerPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+		currentGameManagerObj = Instantiate( racingTwoManagerPrefab, Vector3.zero, Quaternion.identity );
 		Singleton<RacingTwoManager>.Instance.StartGame();
 	}
 
 	public void PlayPingPong() {
 		playGameStatus = PlayGameStatus.PlayPingPong;
-		currentGameManagerObj = Instantiate( pingPongManagerPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+		currentGameManagerObj = Instantiate( pingPongManagerPrefab, Vector3.zero, Quaternion.identity );
 		Singleton<PingPongManager>.Instance.StartGame();
 	}
 

@@ -74,7 +74,7 @@ public class IntroductionMenu : Singleton<IntroductionMenu> {
 		PrepareGridEnd();
 		if (currentMenu) { DestroyImmediate(currentMenu); }
 		indexGame = 0;
-		currentMenu = Instantiate (listGame [indexGame], new Vector3 (0, 0, 0), Quaternion.identity) as GameObject;
+		currentMenu = Instantiate (listGame [indexGame], new Vector3 (0, 0, 0), Quaternion.identity);
 		currentMenu.transform.parent = transform;
 		SwitchSelectGameStatus ();
 	}
@@ -86,7 +86,7 @@ public class IntroductionMenu : Singleton<IntroductionMenu> {
 		} else {
 			indexGame++;
 		}
-		currentMenu = Instantiate (listGame [indexGame], new Vector3 (0, 0, 0), Quaternion.identity) as GameObject;
+		currentMenu = Instantiate (listGame [indexGame], new Vector3 (0, 0, 0), Quaternion.identity);
 		currentMenu.transform.parent = transform;
 		SwitchSelectGameStatus ();
 	}
@@ -98,7 +98,7 @@ public class IntroductionMenu : Singleton<IntroductionMenu> {
 		} else {
 			indexGame--;
 		}
-		currentMenu = Instantiate (listGame [indexGame], new Vector3 (0, 0, 0), Quaternion.identity) as GameObject;
+		currentMenu = Instantiate (listGame [indexGame], new Vector3 (0, 0, 0), Quaternion.identity);
 		currentMenu.transform.parent = transform;
 		SwitchSelectGameStatus ();
 	}
@@ -108,7 +108,7 @@ public class IntroductionMenu : Singleton<IntroductionMenu> {
 			PrepareGridEnd();
 		}
 		if (currentMenu) { DestroyImmediate(currentMenu); }
-		currentMenu = Instantiate (listGame [indexGame], new Vector3 (0, 0, 0), Quaternion.identity) as GameObject;
+		currentMenu = Instantiate (listGame [indexGame], new Vector3 (0, 0, 0), Quaternion.identity);
 		currentMenu.transform.parent = transform;
 		SwitchSelectGameStatus ();
 	}

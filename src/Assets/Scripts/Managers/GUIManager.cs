@@ -1187,7 +1187,7 @@ public class GUIManager : Singleton<GUIManager>
 
     public void ShowGridWin()
     {
-        GameObject currentGridWin = Instantiate(gridWinPrefab, new Vector2(0, 0), Quaternion.identity) as GameObject;
+        GameObject currentGridWin = Instantiate(gridWinPrefab, new Vector2(0, 0), Quaternion.identity);
         Destroy(currentGridWin, timeShowingGridWin);
     }
 

@@ -370,7 +370,7 @@ public class TankPlayerController : MonoBehaviour {
         {
             direc = new Vector3(-1, 0, 0);
         }
-        GameObject bullet = Instantiate(bulletTankPlayerPrefab, transform.position + direc, Quaternion.identity) as GameObject;
+        GameObject bullet = Instantiate(bulletTankPlayerPrefab, transform.position + direc, Quaternion.identity);
         bullet.GetComponent<BulletTankPlayerController>().Move(direc);
         AudioManager.Instance.PlayMove();
         timerBetween2Bullet = 0;

@@ -123,7 +123,7 @@ public class TankPlayerHorizontalController : MonoBehaviour {
 
         if (timerBetween2Bullet < SaveManager.waitFireTimer)
             return;
-        GameObject bullet = Instantiate(bulletTankPlayerPrefab, transform.position + new Vector3(0, 1, 0), Quaternion.identity) as GameObject;
+        GameObject bullet = Instantiate(bulletTankPlayerPrefab, transform.position + new Vector3(0, 1, 0), Quaternion.identity);
         bullet.GetComponent<BulletTankPlayerController>().Move(new Vector3(0, 1, 0));
         AudioManager.Instance.PlayMove();
         timerBetween2Bullet = 0;

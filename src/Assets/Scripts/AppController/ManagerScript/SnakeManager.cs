@@ -74,7 +74,7 @@ public class SnakeManager : Singleton<SnakeManager>
 			//SaveManager.level - 2 because first level (value is 1) dosn't have any obstacle.
 			obstacle = Instantiate(listObstaclesPrefab[SaveManager.level - 2]
 								, new Vector3(0, 0, 0),
-								Quaternion.identity) as GameObject;
+								Quaternion.identity);
 			UpdateGrid (obstacle.transform);
 		}
 
@@ -85,7 +85,7 @@ public class SnakeManager : Singleton<SnakeManager>
 
 	void SpawnSnakePlayer() 
 	{
-		snakePlayer = Instantiate(snakePlayerPrefab, firstHeadSnakePlayerPos, Quaternion.identity) as GameObject;
+		snakePlayer = Instantiate(snakePlayerPrefab, firstHeadSnakePlayerPos, Quaternion.identity);
 		UpdateGrid (snakePlayer.transform);
 		SpawnListPartSnakePlayer();
 
@@ -124,7 +124,7 @@ public class SnakeManager : Singleton<SnakeManager>
 
 	void AppendToListSnake() 
 	{
-		GameObject newPart = Instantiate(partPrefab) as GameObject;
+		GameObject newPart = Instantiate(partPrefab);
 		listPartSnakePlayer.Add(newPart);
 	}
 
@@ -284,7 +284,7 @@ public class SnakeManager : Singleton<SnakeManager>
 			y = Random.Range(0, gridHeight);		
 		} while (grid[x, y] != null);
 
-		food = Instantiate(foodPrefab, new Vector3(x, y, 0), Quaternion.identity) as GameObject;		
+		food = Instantiate(foodPrefab, new Vector3(x, y, 0), Quaternion.identity);		
 		UpdateGrid (food.transform);
 	}
 
@@ -354,7 +354,7 @@ public class SnakeManager : Singleton<SnakeManager>
 			pos.y = 18;
 		}			
 
-		GameObject effect = Instantiate(destroySnakeEffectPrefab, new Vector3(pos.x, pos.y, 0f), Quaternion.identity) as GameObject;
+		GameObject effect = Instantiate(destroySnakeEffectPrefab, new Vector3(pos.x, pos.y, 0f), Quaternion.identity);
 		Destroy (effect, 1.2f);
 	}
 	
